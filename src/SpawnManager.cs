@@ -785,6 +785,9 @@ public sealed class SpawnManager : MonoBehaviour
 				{
 					this.release(pobj);
 					this.removeReleasedObj(pobj);
+
+					// The next object has moved into this index.
+					i--;
 				}
 			}
 		}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class PoolObj
+{
+	public GameObject Obj;
+	public PoolObjType Type;
+}

@@ -1,0 +1,12 @@
+public enum PoolObjType
+{
+	Opponent,
+	Opponent_Slow,
+	Turbo,
+	Coin,
+	Ramp,
+	RampCoin,
+	Checkpoint,
+	Boss,
+	Reductive
+}
