@@ -92,7 +92,6 @@ public static class Program
 		EventManager.SpawnItem += (sender, e) => print(player, "SpawnItem", player.position.z + 150, null);
 		EventManager.SpawnCheckpoint += (sender, e) => print(player, "SpawnCheckpoint", e.Pos, Lane.Middle.Pos);
 		EventManager.SpawnReductive += (sender, e) => print(player, "SpawnReductive", e.Obj.Obj.transform.position.z, e.Lane.Pos);
-		EventManager.SpawnBoss += (sender, e) => print(player, "SpawnBoss", player.position.z + 150, e.Lane.Pos);
 		EventManager.ReleaseObj += (sender, e) => print(player, "ReleaseObj " + e.Obj.Type, e.Obj.Obj.transform.position.z, e.Obj.Obj.transform.position.x);
 		EventManager.EndRace += (sender, e) => print(player, "EndRace", player.position.z, null);
 
