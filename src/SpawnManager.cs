@@ -492,7 +492,8 @@ public sealed class SpawnManager : MonoBehaviour
 		
 		// lastSpawnPos drifts forward at the initial traffic speed, so the gap to spawnPos matches
 		// how far the spawned traffic has moved since, not only the distance the player covered.
-		this.lastSpawnPos += GameplayData.SpeedIniTraffic * Time.deltaTime;
+		// A check comes every second FixedUpdate, so it adds the drift of two steps.
+		this.lastSpawnPos += GameplayData.SpeedIniTraffic * Time.deltaTime * 2;
 		
 		if(this.bossBehaviour ||
 		    this.canSpawn(spawnPos))

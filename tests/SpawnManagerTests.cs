@@ -157,6 +157,26 @@ public sealed class SpawnManagerTests : IDisposable
 	}
 
 	[Fact]
+	public void TheLastSpawnDriftsAtTheTrafficSpeedBetweenChecks()
+	{
+		this.build(3, null, entry(PoolObjType.Opponent, 1, 10));
+		GameplayData.SpeedIniTraffic = 250;
+		EventManager.OnStartRace();
+		moveTo(11);
+		frames(2);
+
+		// A check spans two steps of 0.02 s, so the opponent spawned at 161 has moved to 171: a
+		// spawn at 188 would be only 17 behind it.
+		moveTo(38);
+		frames(2);
+		Assert.Single(this.active(PoolObjType.Opponent));
+
+		moveTo(52);
+		frames(2);
+		Assert.Equal(2, this.active(PoolObjType.Opponent).Count);
+	}
+
+	[Fact]
 	public void ACoinEntryLaysThePatternChosenByCumulativeOdds()
 	{
 		List<SpawnPattern> patterns = new List<SpawnPattern>
