@@ -634,8 +634,7 @@ public sealed class SpawnManager : MonoBehaviour
 	/// </summary>
 	Lane spawn(SpawnObj spawnObj, float spawnPos, float spawnHeight, ref float lastSpawnPos, Lane forceSpawnLane = null)
 	{
-		PoolObj pobj = null;
-		pobj = this.onAskForFreeObj(spawnObj.type);
+		PoolObj pobj = this.onAskForFreeObj(spawnObj.type);
 		
 		if(pobj != null)
 		{
